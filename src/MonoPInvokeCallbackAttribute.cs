@@ -1,0 +1,10 @@
+using System;
+/// <summary>
+/// Marker attribute; the constructor ignores its type argument.
+/// </summary>
+public sealed class MonoPInvokeCallbackAttribute : Attribute
+{
+    public MonoPInvokeCallbackAttribute(Type type)
+    {
+    }
+}
