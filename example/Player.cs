@@ -11,7 +11,6 @@ public static class Player
 {
     public static void Main(string[] args)
     {
-        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         for (int i = 0; i + 1 < args.Length; i += 2)
         {
