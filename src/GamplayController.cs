@@ -615,7 +615,7 @@ public class GamplayController : MonoBehaviour {
 		if(collidBuble != null){
 			if(bubleFire.transform.position.x + vx < collidBuble.transform.position.x){
 				if(fieldArray[row, col] != 0){
-					col -= 1;
+					if(col > 0)	col -= 1;
 
 					if(fieldArray[row, col] != 0){
 						if(col < 7 && fieldArray[row, col + 1] == 0){
@@ -625,7 +625,7 @@ public class GamplayController : MonoBehaviour {
 				}
 			}else {
 				if(fieldArray[row, col] != 0){
-					col += 1;
+					if(col < 7)	col += 1;
 
 					if(fieldArray[row, col] != 0){
 						if(col > 0 && fieldArray[row, col - 1] == 0){

@@ -273,12 +273,14 @@ public class GameTests
     }
 
     // Chains of one colour: a pair stays; even rows reach column-1 in the next row, odd rows
-    // column+1; and a bubble kept by a path to row 0 stays while a group elsewhere pops.
+    // column+1; a bubble kept by a path to row 0 stays while a group elsewhere pops; and a shot
+    // along the left wall that meets a full column 0 parks to its right.
     [Theory]
     [InlineData(new[] { "---0----" }, 180.5f, "0,3 0,4", "")]
     [InlineData(new[] { "---0----", "--0----" }, 180.5f, "", "0,3 0,4 1,2")]
     [InlineData(new[] { "----00--" }, 165f, "", "0,4 0,5 1,3")]
     [InlineData(new[] { "00-----0", "------0", "------0-" }, 104.5f, "0,7 1,6 2,6", "0,0 0,1 0,2")]
+    [InlineData(new[] { "0-------", "0------" }, 6f, "", "0,0 1,0")]
     public void ChainsAndConnections(string[] rows, float tapX, string live, string gone)
     {
         Play(Level(rows));
