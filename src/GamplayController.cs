@@ -598,6 +598,9 @@ public class GamplayController : MonoBehaviour {
 	private void parkBubble(int row, GameObject collidBuble){
 		isFire = false;
 
+		// A shot that meets row 12 from below still parks in the field's last row.
+		if(row > 12)	row = 12;
+
 		int col = 0;
 
 		if(row % 2 == 0){
@@ -780,7 +783,7 @@ public class GamplayController : MonoBehaviour {
 		}
 
 		// The game is lost when the lowest occupied row reaches 0.5 below the rope.
-		if(container.transform.position.y - minRow * GlobalVariables.D < rope.transform.position.y - 0.5f){
+		if(container.transform.position.y - minRow * GlobalVariables.R * Mathf.Sqrt(3) < rope.transform.position.y - 0.5f){
 			GlobalVariables.isGamePlaying = false;
 			isContinueIdle = false;
 			isBlink = false;

@@ -229,8 +229,12 @@ public class GameTests
     public void AFieldPastTheRopeLosesFreezesAndRestartsTheLevel()
     {
         GamplayController game = Play(Level("0-------", "-------", "0-------", "-------", "0-------", "-------", "0-------", "-------", "0-------", "0------"));
-        // The field pressed down until its lowest row is past the rope.
+        // Row 9 lies 9 * R * sqrt(3) below the container: at 2.5 it is still above the rope.
         game.container.transform.position = new Vector3(0, 2.5f, 0);
+        Engine.Frame();
+        Assert.False(game.loser.renderer.enabled);
+        // The field pressed down until its lowest row is past the rope.
+        game.container.transform.position = new Vector3(0, 1.8f, 0);
         Engine.Frame();
         Assert.True(game.loser.renderer.enabled);
         Assert.True(game.loseAudio.isPlaying);
@@ -240,6 +244,22 @@ public class GameTests
         Assert.Equal(1, GlobalVariables.currentLevel);
         Assert.True(Live("9,0"));
         Assert.Equal(4.59f, game.container.transform.position.y, 2);
+    }
+
+    // A column down to row 9, then four shots straight up in colours of their own: rows 10 to 12
+    // still lie above the rope, and the shot that meets row 12 from below parks beside it.
+    [Fact]
+    public void ShotsDownToTheLastRowStayInTheFieldAndAboveTheRopeDoNotLose()
+    {
+        GamplayController game = Play(Level("---0----", "---1---", "---0----", "---1---", "---0----", "---1---", "---0----", "---1---", "---0----", "---1---"));
+        for (int shot = 3; shot <= 6; shot++)
+        {
+            Get<GameObject>(game, "bubleFire").tag = shot.ToString();
+            Engine.Tap(160, 400);
+            Engine.Wait(0.5f);
+        }
+        Assert.True(Live("10,3") && Live("11,3") && Live("12,3") && Live("12,4"));
+        Assert.False(game.loser.renderer.enabled);
     }
 
     [Fact]
