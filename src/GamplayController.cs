@@ -158,18 +158,19 @@ public class GamplayController : MonoBehaviour {
 				if(Input.touchCount > 0){
 					if(Input.GetTouch(0).phase == TouchPhase.Ended){
 						currTouchPosition = Input.GetTouch(0).position;
-						if(!isFire && currTouchPosition.y > 100){
+						if(!isFire && currTouchPosition.y > Mathf.Max(100, Screen.width / 6f)){
 							fire(Input.GetTouch(0).position);
 						}
 					}
 				}
 			}else {
-		   		// Taps are ignored in the lowest 100 pixels, where the swap and mute buttons sit,
-		   		// so pressing a button doesn't also fire. Input coordinates start at the bottom of
+		   		// Taps are ignored in the lowest 100 pixels, or up to the swap button's top (a sixth
+		   		// of the width) on wider screens, where the swap and mute buttons sit, so pressing a
+		   		// button doesn't also fire. Input coordinates start at the bottom of
 		   		// the screen.
 		   		if(Input.GetMouseButtonDown(0)){
 					currTouchPosition = Input.mousePosition;
-					if(!isFire && currTouchPosition.y > 100)
+					if(!isFire && currTouchPosition.y > Mathf.Max(100, Screen.width / 6f))
 						fire(Input.mousePosition);
 				}
 			}

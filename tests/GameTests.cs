@@ -161,6 +161,12 @@ public class GameTests
         Engine.Tap(160, 400);
         Engine.Tap(216, 37);
         Assert.Same(next, Get<GameObject>(game, "bubleFire"));
+        // On a wide screen the button reaches above 100 pixels; a press there swaps and doesn't fire.
+        game = Play(Level("0-------"), 1, 640);
+        shot = Get<GameObject>(game, "bubleFire");
+        Engine.Tap(430, 104);
+        Assert.Same(shot, Get<GameObject>(game, "bubbleNext"));
+        Assert.False(Get<bool>(game, "isFire"));
     }
 
     [Fact]

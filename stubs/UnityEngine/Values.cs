@@ -107,6 +107,7 @@ namespace UnityEngine
         public static float Sqrt(float f) { return MathF.Sqrt(f); }
         public static float Round(float f) { return MathF.Round(f); }
         public static float Floor(float f) { return MathF.Floor(f); }
+        public static float Max(float a, float b) { return MathF.Max(a, b); }
     }
 
     // Unseeded, as Unity's is: different each run.
