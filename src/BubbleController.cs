@@ -69,12 +69,13 @@ public class BubbleController : MonoBehaviour
             gameObject.renderer.material.color = color;
             if (y < -GlobalVariables.scale.y / 2 - 1)
             {
+                Destroy(blink);
+                Destroy(frozen);
                 Destroy(gameObject);
             }
         }
 
-        // timerTimeOut keeps counting while nothing is pending and setTimeOut does not reset it,
-        // so the wait can be shorter.
+        // setTimeOut restarts timerTimeOut, so the blink starts timeOut seconds after it.
         if (isContinueBlink && timerTimeOut >= timeOut)
         {
             isBlink = true;
@@ -113,6 +114,7 @@ public class BubbleController : MonoBehaviour
     public void setTimeOut(float timeout)
     {
         this.timeOut = timeout;
+        timerTimeOut = 0;
         isContinueBlink = true;
     }
 

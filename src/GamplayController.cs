@@ -344,6 +344,8 @@ public class GamplayController : MonoBehaviour {
 		if(background != null){
 			Destroy(background);
 			background = null;
+			Destroy(cloud1);
+			Destroy(cloud2);
 		}
 
 		switch(type){
