@@ -300,7 +300,7 @@ public class GameTests
 
     // Chains of one colour: a pair stays; even rows reach column-1 in the next row, odd rows
     // column+1; a bubble kept by a path to row 0 stays while a group elsewhere pops; and a shot
-    // along the left wall that meets a full column 0 parks to its right.
+    // along the left wall that meets a full column 0 parks in the field and pops with it.
     [Theory]
     [InlineData(new[] { "---0----" }, 180.5f, "0,3 0,4", "")]
     [InlineData(new[] { "---0----", "--0----" }, 180.5f, "", "0,3 0,4 1,2")]
