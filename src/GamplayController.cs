@@ -112,7 +112,7 @@ public class GamplayController : MonoBehaviour {
 				}
 			}
 
-			fieldArray = new int[13, 8];
+			fieldArray = new int[GlobalVariables.ROWS, GlobalVariables.COLUMNS];
 
 			placeCannon();
 			placeContainer();
@@ -290,8 +290,8 @@ public class GamplayController : MonoBehaviour {
 	}
 
 	private void handleBlinkTime(){
-		for (int j = 0; j < 8; j++) {
-			for (int i = 0; i < 13; i++) {
+		for (int j = 0; j < GlobalVariables.COLUMNS; j++) {
+			for (int i = 0; i < GlobalVariables.ROWS; i++) {
 				GameObject buble = GameObject.Find(i.ToString() + "," + j.ToString());
 				
 				if(buble != null && buble.GetComponent<BubbleController>().isLive && !buble.GetComponent<BubbleController>().isBlink){
@@ -329,8 +329,8 @@ public class GamplayController : MonoBehaviour {
 	}
 
 	private void placeContainer(){
-		for(int i = 0; i < 13; i++){
-			for(int j = 0; j < 8; j++){
+		for(int i = 0; i < GlobalVariables.ROWS; i++){
+			for(int j = 0; j < GlobalVariables.COLUMNS; j++){
 				fieldArray[i, j] = 0;
 			}
 		}
@@ -413,7 +413,7 @@ public class GamplayController : MonoBehaviour {
 
 	private void placeBubble(int level){
 		for(int i = 0; i < 10; i++){
-			for(int j = 0; j < 8; j++){
+			for(int j = 0; j < GlobalVariables.COLUMNS; j++){
 				// Only rows 0 to 9 of the 11 level lines are placed. A '-' marks an empty cell,
 				// and each digit 0 to 7 picks bubble_1 to bubble_8.
 				if(j < seekLevel(level)[i].Count && seekLevel(level)[i][j] != '-'){
@@ -746,7 +746,7 @@ public class GamplayController : MonoBehaviour {
 	private int getValue(int row, int col){
 		// Out-of-grid positions return -1, so the value checks fail at the edges instead of
 		// indexing outside the 13x8 array.
-		if(row >= 0 && col >= 0 && row < 13 && col < 8){
+		if(row >= 0 && col >= 0 && row < GlobalVariables.ROWS && col < GlobalVariables.COLUMNS){
 			return fieldArray[row, col];
 		}
 		
@@ -776,8 +776,8 @@ public class GamplayController : MonoBehaviour {
 		// inner loop.
 		int minRow = 0;
 		
-		for(int i = 0; i < 13; i++){
-			for(int j = 0; j < 8; j++){
+		for(int i = 0; i < GlobalVariables.ROWS; i++){
+			for(int j = 0; j < GlobalVariables.COLUMNS; j++){
 				if(fieldArray[i, j] != 0){
 					minRow = i;
 					break;
@@ -813,8 +813,8 @@ public class GamplayController : MonoBehaviour {
 	
 	private void removeNotConnected(){
 		// Row 0 hangs from the ceiling, so it is never checked. The search starts at row 1.
-		for(int i = 1; i < 13; i++){
-			for(int j = 0; j < 8; j++){
+		for(int i = 1; i < GlobalVariables.ROWS; i++){
+			for(int j = 0; j < GlobalVariables.COLUMNS; j++){
 				if(getValue(i, j) > 0){
 					listConnection.Clear();
 					getConnections(i, j);
@@ -863,8 +863,8 @@ public class GamplayController : MonoBehaviour {
 		
 		bool isBreak = false;
 
-		for(int i = 0; i < 13; i++){
-			for(int j = 0; j < 8; j++){
+		for(int i = 0; i < GlobalVariables.ROWS; i++){
+			for(int j = 0; j < GlobalVariables.COLUMNS; j++){
 				if(fieldArray[i, j] != 0){
 					res = false;
 					isBreak = true;
