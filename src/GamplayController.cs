@@ -662,19 +662,19 @@ public class GamplayController : MonoBehaviour {
 
 		GameObject buble = Instantiate(listBuble[type]) as GameObject;
 
-		float distanX = buble.transform.position.x;
-		float distanY = buble.transform.position.y;
+		float x = buble.transform.position.x;
+		float y = buble.transform.position.y;
 		
 		if(row % 2 == 0){
-			distanX = GlobalVariables.R + col * GlobalVariables.D - leftX + GlobalVariables.D;
+			x = GlobalVariables.R + col * GlobalVariables.D - leftX + GlobalVariables.D;
 		}else {
-			distanX = 2 * GlobalVariables.D + col * GlobalVariables.D - leftX;
+			x = 2 * GlobalVariables.D + col * GlobalVariables.D - leftX;
 		}
 
-		distanY = -row * GlobalVariables.R * Mathf.Sqrt(3) + container.transform.position.y;
+		y = -row * GlobalVariables.R * Mathf.Sqrt(3) + container.transform.position.y;
 
 		buble.transform.parent = container.transform;
-		buble.transform.position = new Vector3(distanX, distanY, 0);
+		buble.transform.position = new Vector3(x, y, 0);
 		buble.name = row + "," + col;
 		
 		listChain.Clear();
@@ -772,21 +772,21 @@ public class GamplayController : MonoBehaviour {
 	}
 
 	private void checkBubleDown(){
-		// minRow ends up as the last row holding any bubble, because the break only leaves the
+		// lastRow ends up as the last row holding any bubble, because the break only leaves the
 		// inner loop.
-		int minRow = 0;
+		int lastRow = 0;
 		
 		for(int i = 0; i < GlobalVariables.ROWS; i++){
 			for(int j = 0; j < GlobalVariables.COLUMNS; j++){
 				if(fieldArray[i, j] != 0){
-					minRow = i;
+					lastRow = i;
 					break;
 				}
 			}
 		}
 
 		// The game is lost when the lowest occupied row reaches 0.5 below the rope.
-		if(container.transform.position.y - minRow * GlobalVariables.R * Mathf.Sqrt(3) < rope.transform.position.y - 0.5f){
+		if(container.transform.position.y - lastRow * GlobalVariables.R * Mathf.Sqrt(3) < rope.transform.position.y - 0.5f){
 			GlobalVariables.isGamePlaying = false;
 			isContinueIdle = false;
 			isBlink = false;
@@ -842,15 +842,15 @@ public class GamplayController : MonoBehaviour {
 		if(compressDown == 8){
 			if(!isMuted)	dropCompresserAudio.Play();
 
-			float dwY = compressser.transform.position.y;
-			float dwD = container.transform.position.y;
+			float compresserY = compressser.transform.position.y;
+			float containerY = container.transform.position.y;
 			
-			dwY -= GlobalVariables.R;
-			dwD -= GlobalVariables.R;
+			compresserY -= GlobalVariables.R;
+			containerY -= GlobalVariables.R;
 			
-			compressser.transform.position = new Vector3(compressser.transform.position.x, dwY, 0);
+			compressser.transform.position = new Vector3(compressser.transform.position.x, compresserY, 0);
 			
-			container.transform.position = new Vector3(container.transform.position.x, dwD, 0);
+			container.transform.position = new Vector3(container.transform.position.x, containerY, 0);
 			
 			compressDown = 0;
 			
@@ -915,15 +915,15 @@ public class GamplayController : MonoBehaviour {
 		if(GUI.Button(new Rect(Screen.width / 2f + Screen.width / 8f, Screen.height - Screen.width / 6f, Screen.width / 10f, Screen.width / 10f), string.Empty, btnChangeBuble) && !isFire){
 			// The swap button exchanges the current and next bubble objects and keeps each screen
 			// slot's position. It is ignored while a shot is in flight.
-			Vector3 posTemp = bubleFire.transform.position;
-			Vector2 posTemp1 = bubbleNext.transform.position;
+			Vector3 firePosition = bubleFire.transform.position;
+			Vector2 nextPosition = bubbleNext.transform.position;
 			GameObject tmp = bubleFire;
 			
 			bubleFire = bubbleNext;
 			bubbleNext = tmp;
 			
-			bubleFire.transform.position = posTemp;
-			bubbleNext.transform.position = posTemp1;
+			bubleFire.transform.position = firePosition;
+			bubbleNext.transform.position = nextPosition;
 		}
 	}
 
