@@ -520,9 +520,7 @@ public class GamplayController : MonoBehaviour {
 		for(int k = i + 11, j = i; j < k; j++){
 			GlobalVariables.arrayLevel[j] = Regex.Replace(GlobalVariables.arrayLevel[j], @"[\s\r\n]", string.Empty);
 			
-			char[] chs = GlobalVariables.arrayLevel[j].ToCharArray();
-			List<char> chList = new List<char>(chs);
-			chars.Add(chList);
+			chars.Add(new List<char>(GlobalVariables.arrayLevel[j]));
 		}
 		
 		return chars;
@@ -594,8 +592,7 @@ public class GamplayController : MonoBehaviour {
 	} 
 
 	private float getAngle(float x1, float y1, float x2, float y2){
-		float angle = Mathf.Atan2(y1 - y2, x1 - x2) * (180 / Mathf.PI);
-		return angle;
+		return Mathf.Atan2(y1 - y2, x1 - x2) * (180 / Mathf.PI);
 	}
 
 	private void parkBubble(int row, GameObject collidBuble){
@@ -614,7 +611,7 @@ public class GamplayController : MonoBehaviour {
 			col = (int)Mathf.Round((bubleFire.transform.position.x - 2 * GlobalVariables.D + leftX) / GlobalVariables.D);
 		}
 		
-		int type = int.Parse(bubleFire.tag.ToString()) - 1;
+		int type = int.Parse(bubleFire.tag) - 1;
 
 		if(col < 0)	col = 0;
 
@@ -662,8 +659,8 @@ public class GamplayController : MonoBehaviour {
 
 		GameObject buble = Instantiate(listBuble[type]) as GameObject;
 
-		float x = buble.transform.position.x;
-		float y = buble.transform.position.y;
+		float x;
+		float y;
 		
 		if(row % 2 == 0){
 			x = GlobalVariables.R + col * GlobalVariables.D - leftX + GlobalVariables.D;
@@ -758,11 +755,8 @@ public class GamplayController : MonoBehaviour {
 	}
 	
 	private bool collide(GameObject buble){
-		float distanX = buble.transform.position.x;
-		float distanY = buble.transform.position.y;
-		
-		float rx = distanX - bubleFire.transform.position.x;
-		float ry = distanY - bubleFire.transform.position.y;
+		float rx = buble.transform.position.x - bubleFire.transform.position.x;
+		float ry = buble.transform.position.y - bubleFire.transform.position.y;
 		
 		float distance = Mathf.Sqrt(rx * rx + ry * ry);
 		
